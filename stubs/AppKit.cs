@@ -140,7 +140,6 @@ namespace TELTATRO.AppKit
 			FormBorderStyle = FormBorderStyle.None;
 			Dock = DockStyle.Fill;
 			Controls.Add(mTabs);
-			mTabs.SelectedIndexChanged += (s, e) => Pages[mTabs.SelectedIndex].OnDialogVisible(EventArgs.Empty);
 		}
 
 		public bool RememberLastTab { get; set; }
@@ -166,11 +165,9 @@ namespace TELTATRO.AppKit
 				mTabs.TabPages[i].Text = Pages[i].Text;
 				Pages[i].Visible = true;
 			}
-			int index = Math.Max(0, Pages.FindIndex(p => p.Name == startupPage));
-			if (mTabs.SelectedIndex == index)
-				Pages[index].OnDialogVisible(EventArgs.Empty);
-			else
-				mTabs.SelectedIndex = index;
+			mTabs.SelectedIndex = Math.Max(0, Pages.FindIndex(p => p.Name == startupPage));
+			Pages[mTabs.SelectedIndex].OnDialogVisible(EventArgs.Empty);
+			mTabs.SelectedIndexChanged += (s, e) => Pages[mTabs.SelectedIndex].OnDialogVisible(EventArgs.Empty);
 		}
 
 		/// <summary>Takes the bag; the shown page loads again.</summary>
@@ -451,7 +448,7 @@ namespace TELTATRO.AppKit
 
 		public DataGridViewTextBoxColumn AddStandardTextColumn(string name, string header, bool readOnly)
 		{
-			DataGridViewTextBoxColumn column = DataGridViewHelper.CreateStandardTextBoxColumn(name, header, readOnly, 100);
+			DataGridViewTextBoxColumn column = DataGridViewHelper.CreateStandardTextBoxColumn(name, header, readOnly, 125);
 			Columns.Add(column);
 			return column;
 		}
@@ -509,6 +506,23 @@ namespace TELTATRO.AppKit
 				}
 			}
 			return doc.OuterXml;
+		}
+
+		/// <summary>Raised for a column header too (RowIndex -1), as on Windows; Mono's grid raises it for cells only.</summary>
+		public new event DataGridViewCellMouseEventHandler CellMouseDown;
+
+		protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
+		{
+			base.OnCellMouseDown(e);
+			CellMouseDown?.Invoke(this, e);
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			HitTestInfo hit = HitTest(e.X, e.Y);
+			if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+				CellMouseDown?.Invoke(this, new DataGridViewCellMouseEventArgs(hit.ColumnIndex, -1, e.X, e.Y, e));
+			base.OnMouseDown(e);
 		}
 
 		/// <summary>A new row's checkbox cells start as False.</summary>
