@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultBatchTargetEditorKit;
 using TELTATRO.CatapultMdiEditorApi;
@@ -20,7 +21,7 @@ namespace Tests
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "flare-" + Guid.NewGuid().ToString("N"));
 		public readonly CatapultProject Project;
 		public readonly CatapultMdiEditor Main;
-		public readonly CatapultBatchTargetEditor Editor = null;
+		public CatapultBatchTargetEditor Editor;
 
 		/// <summary>The message boxes shown, each answered Yes (or OK).</summary>
 		public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
@@ -37,13 +38,24 @@ namespace Tests
 			}
 			Project = new CatapultProject(new Url(Path.Combine(Folder, "Sample.flprj")));
 			Main = new CatapultMdiEditor(Project);
-			if (!open)
-				return;
+			if (open)
+				Open();
+		}
+
+		public void Open()
+		{
 			Editor = new CatapultBatchTargetEditor(Project) { ParentEditor = Main, Dock = DockStyle.Fill };
 			Main.Controls.Add(Editor);
 			Main.Show();
 			Editor.Open(new Url(BatchPath));
 			Pump(() => Grid.Rows.Count > 0 && Grid.Rows.Cast<DataGridViewRow>().All(r => !(r.HeaderCell is StatusRowHeaderCell)));
+		}
+
+		public CatapultBatchTargetFile BatchFile()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(BatchPath);
+			return new CatapultBatchTargetFile(Project) { Document = doc };
 		}
 
 		public string TargetsFolder { get { return Path.Combine(Folder, "Project", "Targets"); } }
