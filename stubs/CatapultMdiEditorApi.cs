@@ -34,6 +34,7 @@ namespace TELTATRO.CatapultMdiEditorApi
 			mWatcher.Created += changed;
 			mWatcher.Deleted += changed;
 			mWatcher.EnableRaisingEvents = true;
+			Disposed += (s, e) => mWatcher.Dispose();
 		}
 
 		public void Open(Url url) { Console.WriteLine(url.ToFileSystemPath()); }
