@@ -530,9 +530,9 @@ namespace TELTATRO.AppKit
 		{
 			base.OnRowsAdded(e);
 			InLoadValue++;
-			foreach (DataGridViewColumn column in Columns)
+			foreach (DataGridViewCheckBoxColumn column in Columns.OfType<DataGridViewCheckBoxColumn>())
 			{
-				for (int i = e.RowIndex; i < e.RowIndex + e.RowCount && column is DataGridViewCheckBoxColumn; i++)
+				for (int i = e.RowIndex; i < e.RowIndex + e.RowCount; i++)
 					Rows[i].Cells[column.Index].Value = false;
 			}
 			InLoadValue--;

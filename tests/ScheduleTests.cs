@@ -32,7 +32,6 @@ namespace Tests
 		private void ShowSchedulePage()
 		{
 			mHost.Editor.PropertiesDialog.Controls.OfType<TabControl>().Single().SelectedIndex = 1;
-			SampleHost.Pump(() => true);
 		}
 
 		private void Click(string button)
@@ -72,8 +71,9 @@ namespace Tests
 
 			Assert.Equal(2, Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Services\Schedule").GetValue("Start"));
 			Assert.Equal("Running", mHost.Find<Label>("mSchedulerStatus").Text);
-			string guid = mHost.BatchFile().ID;
-			string taskName = mHost.BatchFile().GetTaskName();
+			TELTATRO.CatapultProjectKit.CatapultBatchTargetFile file = mHost.BatchFile();
+			string guid = file.ID;
+			string taskName = file.GetTaskName();
 			Assert.EndsWith(" Batch Build V1 (" + guid + ").job", taskName);
 			Assert.Equal(taskName, mHost.Find<TextBox>("mTaskName").Text);
 			Assert.EndsWith("madbuild.exe -project \"" + mHost.Project.SourceUrl + "\" -batch \"Nightly.flbat\" -minimize true -log true -job " + guid, mHost.Find<TextBox>("mTaskAction").Text);
@@ -151,8 +151,9 @@ namespace Tests
 
 			using (ScheduledTasks tasks = new ScheduledTasks())
 			{
-				Assert.Equal(file.CreateParameters(mHost.Project.SourceUrl, new Url(Path.Combine(mHost.TargetsFolder, "Weekly.flbat"))), tasks.OpenTask(file.GetTaskName()).Parameters);
-				Assert.Contains("-batch \"Weekly.flbat\"", tasks.OpenTask(file.GetTaskName()).Parameters);
+				string parameters = tasks.OpenTask(file.GetTaskName()).Parameters;
+				Assert.Equal(file.CreateParameters(mHost.Project.SourceUrl, new Url(Path.Combine(mHost.TargetsFolder, "Weekly.flbat"))), parameters);
+				Assert.Contains("-batch \"Weekly.flbat\"", parameters);
 				file.DeleteTask();
 				Assert.Null(tasks.OpenTask(file.GetTaskName()));
 			}
