@@ -28,14 +28,16 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
             if (Cursor != null)
             {
                 var bitmap = new Bitmap(rect.Width, rect.Height);
-                var g = Graphics.FromImage(bitmap);
-                Cursor.DrawStretched(g, new Rectangle(0, 0, rect.Width, rect.Height));
-                Image = bitmap;
+                using (var g = Graphics.FromImage(bitmap))
+                    Cursor.DrawStretched(g, new Rectangle(0, 0, rect.Width, rect.Height));
+                mStatusImage?.Dispose();
+                Image = mStatusImage = bitmap;
             }
 
             if (Icon !=  null)
             {
-                Image = Icon.ToBitmap();
+                mStatusImage?.Dispose();
+                Image = mStatusImage = Icon.ToBitmap();
             }
 
             if (Image != null)
