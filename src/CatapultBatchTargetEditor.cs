@@ -158,7 +158,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 		protected int RenameLinks(UrlList from, UrlList to)
 		{
 			int count = 0;
-			EndEditing(); // so the current changes are to_included and can be undone
+			EndEditing(); // so the current changes are included and can be undone
 			count = mBatchTargetFile.RenameLinks(from, to);
 
 			OperationManager operationManager = OperationManager;

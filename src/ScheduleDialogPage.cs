@@ -25,10 +25,10 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 		private Button mNewTrigger;
 		private DataGridView mTriggers;
 		private GroupBox mStatus;
-		private Label label1;
+		private Label mSchedulerLabel;
 		private TextBox mTaskAction;
-		private Label label5;
-		private Label label3;
+		private Label mTaskActionLabel;
+		private Label mTaskNameLabel;
 		private Label mSchedulerStatus;
 		private Button mStartService;
 		private Button mCreateOrDeleteTask;
@@ -77,9 +77,9 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			base.InitLocalizedStrings();
 			mTaskName.Text = LocalizedStrings.Get(35, "(Not Found)");
 			mCreateOrDeleteTask.Text = LocalizedStrings.Get(14, "Create Task");
-			label5.Text = LocalizedStrings.Get(34, "Task Action:");
-			label3.Text = LocalizedStrings.Get(36, "Task Name:");
-			label1.Text = LocalizedStrings.Get(38, "Task Scheduler:");
+			mTaskActionLabel.Text = LocalizedStrings.Get(34, "Task Action:");
+			mTaskNameLabel.Text = LocalizedStrings.Get(36, "Task Name:");
+			mSchedulerLabel.Text = LocalizedStrings.Get(38, "Task Scheduler:");
 			mTriggerGroup.Text = LocalizedStrings.Get(27, "Triggers");
 			mDeleteTrigger.Text = LocalizedStrings.Get(28, "Delete...");
 			mEditTrigger.Text = LocalizedStrings.Get(29, "Edit...");
@@ -557,10 +557,10 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mStartService = new Button();
 			mCreateOrDeleteTask = new Button();
 			mTaskAction = new TextBox();
-			label5 = new Label();
-			label3 = new Label();
+			mTaskActionLabel = new Label();
+			mTaskNameLabel = new Label();
 			mSchedulerStatus = new Label();
-			label1 = new Label();
+			mSchedulerLabel = new Label();
 			mTriggerGroup.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)mTriggers).BeginInit();
 			mStatus.SuspendLayout();
@@ -640,10 +640,10 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mStatus.Controls.Add(mStartService);
 			mStatus.Controls.Add(mCreateOrDeleteTask);
 			mStatus.Controls.Add(mTaskAction);
-			mStatus.Controls.Add(label5);
-			mStatus.Controls.Add(label3);
+			mStatus.Controls.Add(mTaskActionLabel);
+			mStatus.Controls.Add(mTaskNameLabel);
 			mStatus.Controls.Add(mSchedulerStatus);
-			mStatus.Controls.Add(label1);
+			mStatus.Controls.Add(mSchedulerLabel);
 			mStatus.Location = new System.Drawing.Point(12, 13);
 			mStatus.Name = "mStatus";
 			mStatus.Size = new System.Drawing.Size(501, 117);
@@ -690,23 +690,23 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mTaskAction.Size = new System.Drawing.Size(203, 20);
 			mTaskAction.TabIndex = 5;
 			// 
-			// label5
+			// mTaskActionLabel
 			// 
-			label5.AutoSize = true;
-			label5.Location = new System.Drawing.Point(12, 83);
-			label5.Name = "label5";
-			label5.Size = new System.Drawing.Size(67, 13);
-			label5.TabIndex = 4;
-			label5.Text = "Task Action:";
+			mTaskActionLabel.AutoSize = true;
+			mTaskActionLabel.Location = new System.Drawing.Point(12, 83);
+			mTaskActionLabel.Name = "mTaskActionLabel";
+			mTaskActionLabel.Size = new System.Drawing.Size(67, 13);
+			mTaskActionLabel.TabIndex = 4;
+			mTaskActionLabel.Text = "Task Action:";
 			// 
-			// label3
+			// mTaskNameLabel
 			// 
-			label3.AutoSize = true;
-			label3.Location = new System.Drawing.Point(12, 54);
-			label3.Name = "label3";
-			label3.Size = new System.Drawing.Size(65, 13);
-			label3.TabIndex = 2;
-			label3.Text = "Task Name:";
+			mTaskNameLabel.AutoSize = true;
+			mTaskNameLabel.Location = new System.Drawing.Point(12, 54);
+			mTaskNameLabel.Name = "mTaskNameLabel";
+			mTaskNameLabel.Size = new System.Drawing.Size(65, 13);
+			mTaskNameLabel.TabIndex = 2;
+			mTaskNameLabel.Text = "Task Name:";
 			// 
 			// mSchedulerStatus
 			// 
@@ -717,14 +717,14 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mSchedulerStatus.TabIndex = 1;
 			mSchedulerStatus.Text = "Stopped";
 			// 
-			// label1
+			// mSchedulerLabel
 			// 
-			label1.AutoSize = true;
-			label1.Location = new System.Drawing.Point(12, 25);
-			label1.Name = "label1";
-			label1.Size = new System.Drawing.Size(85, 13);
-			label1.TabIndex = 0;
-			label1.Text = "Task Scheduler:";
+			mSchedulerLabel.AutoSize = true;
+			mSchedulerLabel.Location = new System.Drawing.Point(12, 25);
+			mSchedulerLabel.Name = "mSchedulerLabel";
+			mSchedulerLabel.Size = new System.Drawing.Size(85, 13);
+			mSchedulerLabel.TabIndex = 0;
+			mSchedulerLabel.Text = "Task Scheduler:";
 			// 
 			// ScheduleDialogPage
 			// 

@@ -27,7 +27,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
         private string mPublishCheck = LocalizedStrings.Get(52, @"Publish ") + mUniCheck;
         private string mPublishUncheck = LocalizedStrings.Get(53, @"Publish ") + mUniUncheck;
 
-        int mPublishColumn = -1;
+        int mLastPublishedColumn = -1;
 
         object mPublisherSync = new object();
 
@@ -101,7 +101,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
             columnLastPublish.MinimumWidth = DpiScaleHelper.GetScaledIntX(60);
 
-            mPublishColumn = mTargets.Columns.Count - 1;
+            mLastPublishedColumn = mTargets.Columns.Count - 1;
 
             mTargets.AddFillerColumn();
 
@@ -149,11 +149,11 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
                     string name = targetUrl.ToRelativeFileName(Project.TargetFolder);
                     System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture;
 
-                    foreach (DataGridViewRow Dr in mTargets.Rows)
+                    foreach (DataGridViewRow dataRow in mTargets.Rows)
                     {
-                        if (Dr.Cells["Name"].Value.ToString() == name)
+                        if (dataRow.Cells["Name"].Value.ToString() == name)
                         {
-                            Dr.Tag = targetUrl.ToString();
+                            dataRow.Tag = targetUrl.ToString();
                             var image = TELTATRO.CatapultProjectKit.CatapultTargetFile.GetSmallImageForType(ExternalImageManager.Shared, target.Type, true) ?? ExternalImageManager.Shared.GetImage(new Url("resources:/Images/CatapultFiles/Target.bmp", 0, UriKind.RelativeOrAbsolute), true, true);
 
                             if (image is Bitmap)
@@ -161,15 +161,15 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
                                 ((Bitmap)image).MakeTransparent();
                             }
 
-                            Dr.Cells["Icon"].Value = image;
-                            Dr.Cells["Icon"].ToolTipText = CatapultProjectKit.CatapultTargetFile.GetOutputTypeName(target.Type);
+                            dataRow.Cells["Icon"].Value = image;
+                            dataRow.Cells["Icon"].ToolTipText = CatapultProjectKit.CatapultTargetFile.GetOutputTypeName(target.Type);
 
-                            Dr.Cells["Type"].Value = CatapultProjectKit.CatapultTargetFile.GetOutputTypeName(target.Type);
-                            Dr.Cells["LastBuilt"].Value = target.GetLastBuildTime();
+                            dataRow.Cells["Type"].Value = CatapultProjectKit.CatapultTargetFile.GetOutputTypeName(target.Type);
+                            dataRow.Cells["LastBuilt"].Value = target.GetLastBuildTime();
 
-                            Dr.DefaultCellStyle.ForeColor = target.IsDeprecated ? Color.DarkGray : Color.Black;
+                            dataRow.DefaultCellStyle.ForeColor = target.IsDeprecated ? Color.DarkGray : Color.Black;
 
-                            Dr.HeaderCell = new StatusRowHeaderCell { Cursor = Cursors.WaitCursor };
+                            dataRow.HeaderCell = new StatusRowHeaderCell { Cursor = Cursors.WaitCursor };
 
                             new Thread(() => 
                             {
@@ -187,8 +187,8 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
                                             {
                                                 Interlocked.Increment(ref mWithinLoadTargets);
 
-                                                Dr.Cells[mPublishColumn].Value = lastTime;
-                                                Dr.HeaderCell = new DataGridViewRowHeaderCell();
+                                                dataRow.Cells[mLastPublishedColumn].Value = lastTime;
+                                                dataRow.HeaderCell = new DataGridViewRowHeaderCell();
 
                                                 Interlocked.Decrement(ref mWithinLoadTargets);
                                             }));
@@ -241,7 +241,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
                                         {
                                             Interlocked.Increment(ref mWithinLoadTargets);
 
-                                            dataRow.Cells[mPublishColumn].Value = lastTime;
+                                            dataRow.Cells[mLastPublishedColumn].Value = lastTime;
                                             dataRow.HeaderCell = new DataGridViewRowHeaderCell();
 
                                             Interlocked.Decrement(ref mWithinLoadTargets);
@@ -381,7 +381,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
             if (mTargets.RowCount == 0)
                 return true;
 
-            var falseCells = 0;
+            var checkedCells = 0;
 
             foreach(DataGridViewRow dataRow in mTargets.Rows)
             {
@@ -389,11 +389,11 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
                 if (cell != null && Convert.ToBoolean(cell.Value))
                 {
-                    falseCells++;
+                    checkedCells++;
                 }
             }
 
-            return falseCells <= mTargets.Rows.Count - 1;
+            return checkedCells <= mTargets.Rows.Count - 1;
         }
 
         private void SetBuildState()
