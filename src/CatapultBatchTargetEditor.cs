@@ -188,8 +188,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 				}
 			}
 
-			int result = mBatchTargetFile.RenameLinksInBag(PropertiesDialog.PropertyBag, from, to);
-			count += result;
+			count += mBatchTargetFile.RenameLinksInBag(PropertiesDialog.PropertyBag, from, to);
 
 			OpenTime = CurrentUrl.GetLastWriteTime();
 

@@ -23,7 +23,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
             var h = cellBounds.Height;
             var w = (h * Cursors.WaitCursor.Size.Width) / Cursors.WaitCursor.Size.Height;
 
-            var rect = new System.Drawing.Rectangle(cellBounds.X = cellBounds.X + (cellBounds.Width - w) / 2, cellBounds.Y, w, h);
+            var rect = new Rectangle(cellBounds.X + (cellBounds.Width - w) / 2, cellBounds.Y, w, h);
 
             if (Cursor != null)
             {

@@ -177,8 +177,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
                                 lock (mPublisherSync)
                                 {
-                                    var task = target.TryGetLastPublishTimeAsync();
-                                    lastTime = task.Result;
+                                    lastTime = target.TryGetLastPublishTimeAsync().Result;
                                 }
 
                                 try
@@ -231,8 +230,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
                             lock (mPublisherSync)
                             {
-                                var task = target.TryGetLastPublishTimeAsync();
-                                lastTime = task.Result;
+                                lastTime = target.TryGetLastPublishTimeAsync().Result;
                             }
 
                             try
@@ -299,8 +297,6 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
         protected override bool OnControlClicked(Control c)
         {
-            var preview = PreviewMode;
-
             return base.OnControlClicked(c);
         }
 
@@ -385,7 +381,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
             foreach(DataGridViewRow dataRow in mTargets.Rows)
             {
-                var cell = dataRow.Cells[(int)index] as DataGridViewCheckBoxCell;
+                var cell = dataRow.Cells[index] as DataGridViewCheckBoxCell;
 
                 if (cell != null && Convert.ToBoolean(cell.Value))
                 {
@@ -431,7 +427,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 
             foreach(DataGridViewRow dataRow in mTargets.Rows)
             {
-                dataRow.Cells[(int)index].Value = checkValue;
+                dataRow.Cells[index].Value = checkValue;
             }
 
             mTargets.ResumeLayout();

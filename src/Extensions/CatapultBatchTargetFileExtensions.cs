@@ -40,8 +40,7 @@ namespace TELTATRO.CatapultBatchTargetEditorKit.Extensions
                 Task task;
                 if (file.ID == null)
                 {
-                    System.Guid g = System.Guid.NewGuid();
-                    file.ID = g.ToString("D");
+                    file.ID = System.Guid.NewGuid().ToString("D");
                 }
                 if (items.Contains(file.GetTaskName()))
                 {
