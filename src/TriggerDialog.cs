@@ -11,8 +11,8 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 		private readonly Trigger[] mKinds = { new RunOnceTrigger(), new DailyTrigger(), new WeeklyTrigger(), new MonthlyTrigger(), new OnLogonTrigger(), new OnSystemStartTrigger(), new OnIdleTrigger() };
 
 		private GroupBox mSettings;
-		private Label label1;
-		private Label label2;
+		private Label mKindLabel;
+		private Label mStartLabel;
 		private ComboBox mKind;
 		private DateTimePicker mStartDate;
 		private DateTimePicker mStartTime;
@@ -39,8 +39,8 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 		{
 			base.InitLocalizedStrings();
 			mSettings.Text = LocalizedStrings.Get(55, "Settings");
-			label1.Text = LocalizedStrings.Get(56, "Begin the task:");
-			label2.Text = LocalizedStrings.Get(57, "Start:");
+			mKindLabel.Text = LocalizedStrings.Get(56, "Begin the task:");
+			mStartLabel.Text = LocalizedStrings.Get(57, "Start:");
 			mOK.Text = LocalizedStrings.Get(58, "OK");
 			mCancel.Text = LocalizedStrings.Get(59, "Cancel");
 			mKind.Items.Clear();
@@ -99,8 +99,8 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 		private void InitializeComponent()
 		{
 			mSettings = new GroupBox();
-			label1 = new Label();
-			label2 = new Label();
+			mKindLabel = new Label();
+			mStartLabel = new Label();
 			mKind = new ComboBox();
 			mStartDate = new DateTimePicker();
 			mStartTime = new DateTimePicker();
@@ -112,9 +112,9 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			// mSettings
 			// 
 			mSettings.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			mSettings.Controls.Add(label1);
+			mSettings.Controls.Add(mKindLabel);
 			mSettings.Controls.Add(mKind);
-			mSettings.Controls.Add(label2);
+			mSettings.Controls.Add(mStartLabel);
 			mSettings.Controls.Add(mStartDate);
 			mSettings.Controls.Add(mStartTime);
 			mSettings.Location = new System.Drawing.Point(12, 13);
@@ -124,13 +124,13 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mSettings.TabStop = false;
 			mSettings.Text = "Settings";
 			// 
-			// label1
+			// mKindLabel
 			// 
-			label1.AutoSize = true;
-			label1.Location = new System.Drawing.Point(12, 25);
-			label1.Name = "label1";
-			label1.TabIndex = 0;
-			label1.Text = "Begin the task:";
+			mKindLabel.AutoSize = true;
+			mKindLabel.Location = new System.Drawing.Point(12, 25);
+			mKindLabel.Name = "mKindLabel";
+			mKindLabel.TabIndex = 0;
+			mKindLabel.Text = "Begin the task:";
 			// 
 			// mKind
 			// 
@@ -140,13 +140,13 @@ namespace TELTATRO.CatapultBatchTargetEditorKit
 			mKind.Size = new System.Drawing.Size(219, 21);
 			mKind.TabIndex = 1;
 			// 
-			// label2
+			// mStartLabel
 			// 
-			label2.AutoSize = true;
-			label2.Location = new System.Drawing.Point(12, 56);
-			label2.Name = "label2";
-			label2.TabIndex = 2;
-			label2.Text = "Start:";
+			mStartLabel.AutoSize = true;
+			mStartLabel.Location = new System.Drawing.Point(12, 56);
+			mStartLabel.Name = "mStartLabel";
+			mStartLabel.TabIndex = 2;
+			mStartLabel.Text = "Start:";
 			// 
 			// mStartDate
 			// 
